@@ -10,12 +10,12 @@ namespace SeldeLor
     {
         NO_INFO = 0x00,
         RIGHT = 0x01,
-        LEFT = 0x10,
-        THUMB = 0x100,
-        POINTER_FINGER = 0x1000,
-        MIDDLE_FINGER = 0x1100,
-        RING_FINGER = 0x10000,
-        LITTLE_FINGER = 0x10100,
+        LEFT = 0x02,
+        THUMB = 0x04,
+        POINTER_FINGER = 0x08,
+        MIDDLE_FINGER = 0x0C,
+        RING_FINGER = 0x10,
+        LITTLE_FINGER = 0x14,
     }
 
     /// <summary>

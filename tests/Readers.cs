@@ -13,6 +13,16 @@ namespace SeldeLor.Tests
     /// </summary>
     internal static class Readers
     {
+        public const string PASSPORT = "Passport Reader";
+        public const string LICENCE = "Licence Reader";
+        public const string MRZ_INFOS = "L898902C3674081221204159";
+        public const int HASH_VERIFIED = (int)SeldeLor.DG_RETURN_CODES.HASH_VERIFIED;
+        public const int HASH_INCORRECT = (int)SeldeLor.DG_RETURN_CODES.HASH_INCORRECT;
+        public const int HASH_NOT_VERIFIED = (int)SeldeLor.DG_RETURN_CODES.HASH_NOT_VERIFIED;
+        public const int DG_READ_ERROR = (int)SeldeLor.DG_RETURN_CODES.DG_READ_ERROR;
+
+        public static readonly string Sample = Path.Combine(AppContext.BaseDirectory, "readers");
+
         [DllImport("libc")]
         private static extern int setenv(string name, string value, int overwrite);
 
@@ -32,6 +42,34 @@ namespace SeldeLor.Tests
                 Directory.CreateDirectory(Path.Combine(folder, reader));
             }
             return folder;
+        }
+
+        /// <summary>
+        /// A new folder holding a copy of one of the sample readers, with its card.
+        /// </summary>
+        public static string CopyOf(string reader)
+        {
+            string folder = NewFolder(reader);
+            foreach (string file in Directory.GetFiles(Path.Combine(Sample, reader)))
+            {
+                File.Copy(file, Path.Combine(folder, reader, Path.GetFileName(file)));
+            }
+            return folder;
+        }
+
+        /// <summary>
+        /// Connects to a reader of the sample folder and establishes BAC on the passport.
+        /// </summary>
+        public static SeldeLor Open(string reader)
+        {
+            Use(Sample);
+            SeldeLor card = new SeldeLor();
+            card.connect(reader);
+            if (reader == PASSPORT)
+            {
+                Assert.True(card.establishBAC(MRZ_INFOS));
+            }
+            return card;
         }
     }
 }
