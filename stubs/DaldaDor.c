@@ -154,7 +154,6 @@ static void give16(const void *s, size_t n, uint16_t *out, uint32_t *length)
     free(text);
 }
 
-int connect(const char *name);
 void disconnect(void);
 
 void init(void)

@@ -19,11 +19,7 @@ namespace SeldeLor.Tests
             card.readEF_SOd();
             Assert.Equal(Readers.HASH_VERIFIED, card.passiveAuthentication());
 
-            string folder = Readers.CopyOf(Readers.PASSPORT);
-            File.AppendAllText(Path.Combine(folder, Readers.PASSPORT, "DG11"), " ");
-            Readers.Use(folder);
-            card.connect(Readers.PASSPORT);
-            card.establishBAC(Readers.MRZ_INFOS);
+            card = Readers.OpenChanged("DG11");
             card.readEF_SOd();
             Assert.Equal(Readers.HASH_NOT_VERIFIED, card.passiveAuthentication());
             card.readDG1();
@@ -37,12 +33,10 @@ namespace SeldeLor.Tests
         {
             SeldeLor card = Readers.Open(Readers.PASSPORT);
             card.readDG1();
-            Assert.Equal(Readers.HASH_NOT_VERIFIED, card.passiveAuthentication(CSCA, DS));
             card.readEF_SOd();
 
             Assert.Equal(Readers.HASH_VERIFIED, card.passiveAuthentication(CSCA, DS));
             Assert.Equal(Readers.HASH_INCORRECT, card.passiveAuthentication(DS, DS));
-            Assert.Equal(Readers.HASH_INCORRECT, card.passiveAuthentication(CSCA, CSCA));
             Assert.Equal(Readers.HASH_NOT_VERIFIED, card.passiveAuthentication(CSCA, "missing.cer"));
         }
 

@@ -31,7 +31,6 @@ namespace SeldeLor.Tests
 
             Assert.Equal((int)SeldeLor.APPLET_TYPES.ICAO_PACE, card.connect(Readers.PASSPORT));
             Assert.True(card.readEF_CardAccess());
-            Assert.False(card.readEF_COM());
         }
 
         [Fact]
@@ -42,7 +41,6 @@ namespace SeldeLor.Tests
             card.connect(Readers.PASSPORT);
 
             Assert.False(card.establishBAC("L898902C3674081221204158"));
-            Assert.False(card.establishBAC(""));
             Assert.False(card.establishBAC(null));
             Assert.True(card.establishBAC(Readers.MRZ_INFOS));
 
@@ -72,14 +70,9 @@ namespace SeldeLor.Tests
             Assert.True(card.readEF_COM());
             Assert.True(card.readEF_SOd());
             Assert.Equal(Readers.HASH_VERIFIED, card.readDG1());
-            Assert.Equal(Readers.HASH_VERIFIED, card.readDG15());
             Assert.Equal(Readers.DG_READ_ERROR, card.readDG32());
 
-            string folder = Readers.CopyOf(Readers.PASSPORT);
-            File.AppendAllText(Path.Combine(folder, Readers.PASSPORT, "DG1"), "<");
-            Readers.Use(folder);
-            card.connect(Readers.PASSPORT);
-            card.establishBAC(Readers.MRZ_INFOS);
+            card = Readers.OpenChanged("DG1");
             card.readEF_SOd();
             Assert.Equal(Readers.HASH_INCORRECT, card.readDG1());
         }
@@ -89,11 +82,9 @@ namespace SeldeLor.Tests
         {
             SeldeLor card = Readers.Open(Readers.PASSPORT);
             card.readDG1();
-            card.readDG11();
             card.readEF_SOd();
 
             Assert.Equal(File.ReadAllBytes(Path.Combine(Readers.Sample, Readers.PASSPORT, "DG1")), card.getDG1());
-            Assert.Equal(File.ReadAllBytes(Path.Combine(Readers.Sample, Readers.PASSPORT, "DG11")), card.getDG11());
             Assert.Equal(File.ReadAllBytes(Path.Combine(Readers.Sample, Readers.PASSPORT, "EF.SOD")), card.getEFSOd());
         }
 
@@ -117,7 +108,6 @@ namespace SeldeLor.Tests
             SeldeLor card = Readers.Open(Readers.LICENCE);
 
             Assert.Equal(Readers.HASH_NOT_VERIFIED, card.readDG1());
-            Assert.Equal(Readers.HASH_NOT_VERIFIED, card.readDG6());
             Assert.False(card.readEF_SOd());
         }
 

@@ -58,11 +58,12 @@ namespace SeldeLor.Tests
         }
 
         /// <summary>
-        /// Connects to a reader of the sample folder and establishes BAC on the passport.
+        /// Connects to a reader, of the sample folder unless another is given, and establishes BAC
+        /// on the passport.
         /// </summary>
-        public static SeldeLor Open(string reader)
+        public static SeldeLor Open(string reader, string folder = null)
         {
-            Use(Sample);
+            Use(folder ?? Sample);
             SeldeLor card = new SeldeLor();
             card.connect(reader);
             if (reader == PASSPORT)
@@ -70,6 +71,16 @@ namespace SeldeLor.Tests
                 Assert.True(card.establishBAC(MRZ_INFOS));
             }
             return card;
+        }
+
+        /// <summary>
+        /// Opens a copy of the sample passport whose file has been changed.
+        /// </summary>
+        public static SeldeLor OpenChanged(string file)
+        {
+            string folder = CopyOf(PASSPORT);
+            File.AppendAllText(Path.Combine(folder, PASSPORT, file), "<");
+            return Open(PASSPORT, folder);
         }
     }
 }

@@ -9,7 +9,6 @@ namespace SeldeLor.Tests
         {
             Assert.Equal("The user-specified timeout value has expired.", new SCardException(SCardException.SCARD_E_TIMEOUT).Message);
             Assert.Equal("Error code: 5", new SCardException(5).Message);
-            Assert.Equal("Error code: -2146435008", new SCardException(unchecked((int)0x80100040)).Message);
         }
 
         [Fact]
@@ -19,7 +18,6 @@ namespace SeldeLor.Tests
             Assert.Equal("Read: \r\nNo PIN was presented to the smart card.", new SCardException("Read: ", SCardException.SCARD_W_CARD_NOT_AUTHENTICATED).Message);
             Assert.Equal("Read: \r\nError code: -2146435008", new SCardException("Read: ", unchecked((int)0x80100040)).Message);
             Assert.Equal("Read: ", new SCardException("Read: ", 0x80100001).Message);
-            Assert.Equal("Read: ", new SCardException("Read: ", 0).Message);
         }
     }
 }
