@@ -42,6 +42,9 @@ namespace SeldeLor
         [DllImport("WinScard.dll", EntryPoint = "SCardEstablishContext")]
         internal static extern int _SCardEstablishContext(uint dwScope, System.IntPtr nNotUsed1, System.IntPtr nNotUsed2, System.IntPtr phContext);
 
+        [DllImport("WinScard.dll", EntryPoint = "SCardReleaseContext")]
+        internal static extern int _SCardReleaseContext(uint hContext);
+
         [DllImport("WinScard.dll", EntryPoint = "SCardListReaders")]
         internal static extern int _SCardListReaders(uint hContext, System.IntPtr nNotUsed1, System.IntPtr mszReaders, ref uint pcchReaders);
 
@@ -98,6 +101,7 @@ namespace SeldeLor
         internal static extern int _readDg34();
 
         [DllImport("DaldaDor.dll", EntryPoint = "readEF_CardAccess")]    
+        [return: MarshalAs(UnmanagedType.I1)]
         internal static extern bool _readEF_CardAccess();
 
         [DllImport("DaldaDor.dll", EntryPoint = "readEF_COM")]    
@@ -105,6 +109,7 @@ namespace SeldeLor
         internal static extern bool _readEF_COM();
 
         [DllImport("DaldaDor.dll", EntryPoint = "readEF_SOd")]    
+        [return: MarshalAs(UnmanagedType.I1)]
         internal static extern bool _readEF_SOd();
 
         [DllImport("DaldaDor.dll", EntryPoint = "getName", CharSet = CharSet.Unicode)]
@@ -310,13 +315,14 @@ namespace SeldeLor
         {
             try
             {
-                // A native initialization failure is only logged, so the object is still
-                // constructed and later calls go to a library that may not be initialized.
+                // A native initialization failure is logged and rethrown, so no object is
+                // constructed on a library that is not initialized.
                 init();
             }
             catch (SEHException ex)
             {
                 WriteToLog("Error initializing DaldaDor.net: " + ex.Message);
+                throw;
             }
         }
 
@@ -426,7 +432,11 @@ namespace SeldeLor
             IntPtr mszReaders = IntPtr.Zero;
 
             // A new context is established on every ListReaders call, and the result overwrites
-            // m_hContext.
+            // m_hContext, so the previous call's context is released first.
+            if (m_hContext != 0)
+            {
+                _SCardReleaseContext(m_hContext);
+            }
             EstablishContext(SCOPE.System);
 
             // Passing a null buffer asks SCardListReaders for the required length only. On return,
@@ -457,6 +467,10 @@ namespace SeldeLor
                     // Sort Readers
                     Array.Sort(readers);
                 }                
+                else
+                {
+                    throw new SCardException("SCardListReaders error: ", m_nLastError);
+                }
             }
             catch
             {

@@ -245,7 +245,7 @@ READ(1) READ(2) READ(3) READ(4) READ(6) READ(7) READ(11) READ(12) READ(13) READ(
 #define GET(i) void getDG##i(void *out, uint32_t *length) { give(dg[i].p, dg[i].n, out, length); }
 GET(1) GET(2) GET(3) GET(7) GET(11) GET(12) GET(13) GET(32) GET(33) GET(34)
 
-int readEF_CardAccess(void)
+bool readEF_CardAccess(void)
 {
     bool read = card("EF.CardAccess", &cardAccess);
 
@@ -261,7 +261,7 @@ bool readEF_COM(void)
     return read;
 }
 
-int readEF_SOd(void)
+bool readEF_SOd(void)
 {
     bool read = granted() && card("EF.SOD", &sod);
 

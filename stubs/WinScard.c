@@ -21,6 +21,12 @@ int32_t SCardEstablishContext(uint32_t scope, void *reserved1, void *reserved2, 
     return 0;
 }
 
+/* The stand-in's context holds nothing, so there is nothing to release. */
+int32_t SCardReleaseContext(uint32_t context)
+{
+    return 0;
+}
+
 int32_t SCardListReaders(uint32_t context, void *groups, char *readers, uint32_t *length)
 {
     const char *folder = getenv("SELDELOR_READERS");
