@@ -493,10 +493,9 @@ namespace SeldeLor
             catch (Exception e)
             {
                 WriteToLog("Error reading DG1: " + e.Message);
-                // -1 matches DG_RETURN_CODES.DG_READ_ERROR. A managed exception during the read is
-                // mapped to it, and the native return code is passed through otherwise. Every
-                // readDG method below does the same.
-                return -1;
+                // A managed exception during the read is mapped to DG_READ_ERROR, and the native
+                // return code is passed through otherwise. Every readDG method below does the same.
+                return (int)DG_RETURN_CODES.DG_READ_ERROR;
             }
         }
 
@@ -509,7 +508,7 @@ namespace SeldeLor
             catch (Exception e)
             {
                 WriteToLog("Error reading DG2: " + e.Message);
-                return -1;
+                return (int)DG_RETURN_CODES.DG_READ_ERROR;
             }
         }
 
@@ -522,7 +521,7 @@ namespace SeldeLor
             catch (Exception e)
             {
                 WriteToLog("Error reading DG3: " + e.Message);
-                return -1;
+                return (int)DG_RETURN_CODES.DG_READ_ERROR;
             }
         }
 
@@ -535,7 +534,7 @@ namespace SeldeLor
             catch (Exception e)
             {
                 WriteToLog("Error reading DG4: " + e.Message);
-                return -1;
+                return (int)DG_RETURN_CODES.DG_READ_ERROR;
             }
         }
 
@@ -548,7 +547,7 @@ namespace SeldeLor
             catch (Exception e)
             {
                 WriteToLog("Error reading DG6: " + e.Message);
-                return -1;
+                return (int)DG_RETURN_CODES.DG_READ_ERROR;
             }
         }
 
@@ -561,7 +560,7 @@ namespace SeldeLor
             catch (Exception e)
             {
                 WriteToLog("Error reading DG7: " + e.Message);
-                return -1;
+                return (int)DG_RETURN_CODES.DG_READ_ERROR;
             }
         }
 
@@ -574,7 +573,7 @@ namespace SeldeLor
             catch (Exception e)
             {
                 WriteToLog("Error reading DG11: " + e.Message);
-                return -1;
+                return (int)DG_RETURN_CODES.DG_READ_ERROR;
             }
         }
 
@@ -587,7 +586,7 @@ namespace SeldeLor
             catch (Exception e)
             {
                 WriteToLog("Error reading DG12: " + e.Message);
-                return -1;
+                return (int)DG_RETURN_CODES.DG_READ_ERROR;
             }
         }
 
@@ -600,7 +599,7 @@ namespace SeldeLor
             catch (Exception e)
             {
                 WriteToLog("Error reading DG13: " + e.Message);
-                return -1;
+                return (int)DG_RETURN_CODES.DG_READ_ERROR;
             }
         }
 
@@ -613,7 +612,7 @@ namespace SeldeLor
             catch (Exception e)
             {
                 WriteToLog("Error reading DG14: " + e.Message);
-                return -1;
+                return (int)DG_RETURN_CODES.DG_READ_ERROR;
             }
         }
 
@@ -626,7 +625,7 @@ namespace SeldeLor
             catch (Exception e)
             {
                 WriteToLog("Error reading DG15: " + e.Message);
-                return -1;
+                return (int)DG_RETURN_CODES.DG_READ_ERROR;
             }
         }
 
@@ -639,7 +638,7 @@ namespace SeldeLor
             catch (Exception e)
             {
                 WriteToLog("Error reading DG32: " + e.Message);
-                return -1;
+                return (int)DG_RETURN_CODES.DG_READ_ERROR;
             }
         }
 
@@ -652,7 +651,7 @@ namespace SeldeLor
             catch (Exception e)
             {
                 WriteToLog("Error reading DG33: " + e.Message);
-                return -1;
+                return (int)DG_RETURN_CODES.DG_READ_ERROR;
             }
         }
 
@@ -665,7 +664,7 @@ namespace SeldeLor
             catch (Exception e)
             {
                 WriteToLog("Error reading DG34: " + e.Message);
-                return -1;
+                return (int)DG_RETURN_CODES.DG_READ_ERROR;
             }
         }
 
