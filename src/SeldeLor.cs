@@ -360,8 +360,7 @@ namespace SeldeLor
             }
 
             StreamWriter sw = new StreamWriter(folder + "\\SeldeLorLog.txt", true);
-            string s = DateTime.Now.ToString() + "\t" + msg;
-            sw.WriteLine(s);
+            sw.WriteLine(DateTime.Now.ToString() + "\t" + msg);
             sw.Flush();
             sw.Close();
 
@@ -400,13 +399,13 @@ namespace SeldeLor
                 // The buffer is sized from a uint (4 bytes) to receive the context handle written
                 // by SCardEstablishContext. It is freed in finally whether or not the call
                 // succeeds.
-                pCtx = Marshal.AllocHGlobal(Marshal.SizeOf((uint)m_hContext));
+                pCtx = Marshal.AllocHGlobal(Marshal.SizeOf(m_hContext));
                 // The SCOPE enum values 0, 1 and 2 are passed straight through as dwScope, so
                 // their order must match the PC/SC scope constants.
                 m_nLastError = _SCardEstablishContext((uint)dwScope, IntPtr.Zero, IntPtr.Zero, pCtx);
 
                 // Any nonzero PC/SC status is raised as SCardException, carrying the status code.
-                if (m_nLastError != (uint)0)
+                if (m_nLastError != 0)
                 {
                     throw new SCardException("SCardEstablishContext error: " + m_nLastError, m_nLastError);
                 }
@@ -443,7 +442,7 @@ namespace SeldeLor
             // nbReaders holds the size of the multi-string, including its terminators.
             m_nLastError = _SCardListReaders(m_hContext, IntPtr.Zero, mszReaders, ref nbReaders);
 
-            if (m_nLastError != (uint)0)
+            if (m_nLastError != 0)
             {
                 throw new SCardException("SCardListReaders error: ", m_nLastError);
             }
@@ -455,7 +454,7 @@ namespace SeldeLor
                 mszReaders = Marshal.AllocHGlobal((int)nbReaders * 2);
                 m_nLastError = _SCardListReaders(m_hContext, IntPtr.Zero, mszReaders, ref nbReaders);
 
-                if (m_nLastError == (uint)0)
+                if (m_nLastError == 0)
                 {
                     // Get whole string by specifying the pointer and length of string.
                     string readersString = Marshal.PtrToStringAnsi(mszReaders, ((int)nbReaders - 2));
