@@ -197,7 +197,7 @@ namespace SeldeLor
         internal static extern void _getSignature([In, Out]Byte[] signature, [In, Out]ref uint length);
         
         [DllImport("DaldaDor.dll", EntryPoint = "getCategories")]
-        internal static extern void _getCategories([In, Out]Byte[] photo, [In, Out]ref uint length);
+        internal static extern void _getCategories([In, Out]Byte[] data, [In, Out]ref uint length);
 
         [DllImport("DaldaDor.dll", EntryPoint = "getDG1")]
         internal static extern void _getDG1([In, Out]Byte[] data, [In, Out]ref uint length);
@@ -987,12 +987,12 @@ namespace SeldeLor
             for (int i = 0; i < nbCat; i++)
             {
                 cat[i] = new VehiculeCategorie();
-                string s = "";
-                string v1 = "";
-                string v2 = "";
-                string v3 = "";
-                string v4 = "";
-                string v5 = "";
+                string categorie = "";
+                string validFrom = "";
+                string validTo = "";
+                string code = "";
+                string sign = "";
+                string value = "";
 
                 // The read position is i + k, with k carried across records and i adding one per
                 // record. Each record's start is therefore shifted by the record index on top of
@@ -1001,57 +1001,57 @@ namespace SeldeLor
                 for (; i + k < data.Length && data[i + k] != 0x3B; k++)
                 {
                     Byte[] b = { data[i + k] };
-                    s += System.Text.Encoding.UTF8.GetString(b);
+                    categorie += System.Text.Encoding.UTF8.GetString(b);
                 }
                 // Category and Sign are decoded one byte at a time as UTF-8. This only yields the
                 // intended text for single-byte characters, because multi-byte sequences get split
                 // into separate decodes.
-                cat[i].Categorie = s;
+                cat[i].Categorie = categorie;
                 // Steps over the 0x3B separator so the next field starts on its first data byte.
                 // The same step follows every field except the last, whose separator is left for
                 // the next record.
                 k++;
                 for (; i + k < data.Length && data[i + k] != 0x3B; k++)
                 {                    
-                    v1 += String.Format("{0:X2}", data[i + k]);
+                    validFrom += String.Format("{0:X2}", data[i + k]);
                 }
                 // Date bytes are rendered as two hex digits each, so BCD bytes 0x20 0x24 0x01 0x31
                 // become "20240131" and then "2024/01/31". Values shorter than 8 digits are
                 // returned unformatted.
-                cat[i].ValidFrom = (v1.Length > 7) ? v1.Substring(0, 4) + "/" + v1.Substring(4, 2) + "/" + v1.Substring(6, 2) : v1;                
+                cat[i].ValidFrom = (validFrom.Length > 7) ? validFrom.Substring(0, 4) + "/" + validFrom.Substring(4, 2) + "/" + validFrom.Substring(6, 2) : validFrom;                
                 k++;
 
                 for (; i + k < data.Length && data[i + k] != 0x3B; k++)
                 {
-                    v2 += String.Format("{0:X2}", data[i + k]);
+                    validTo += String.Format("{0:X2}", data[i + k]);
                 }
                 // Formatted the same way as ValidFrom: four hex bytes give yyyy/MM/dd, and
                 // anything shorter is passed through as raw hex.
-                cat[i].ValidTo = (v2.Length > 7) ? v2.Substring(0, 4) + "/" + v2.Substring(4, 2) + "/" + v2.Substring(6, 2) : v2;                
+                cat[i].ValidTo = (validTo.Length > 7) ? validTo.Substring(0, 4) + "/" + validTo.Substring(4, 2) + "/" + validTo.Substring(6, 2) : validTo;                
                 k++;
 
                 for (; i + k < data.Length && data[i + k] != 0x3B; k++)
                 {
-                    v3 += String.Format("{0:X2}", data[i + k]);
+                    code += String.Format("{0:X2}", data[i + k]);
                 }
-                cat[i].Code = v3;
+                cat[i].Code = code;
                 k++;
 
                 for (; i + k < data.Length && data[i + k] != 0x3B; k++)
                 {
                     Byte[] b = { data[i + k] };
-                    v4 += System.Text.Encoding.UTF8.GetString(b);
+                    sign += System.Text.Encoding.UTF8.GetString(b);
                 }
-                cat[i].Sign = v4;
+                cat[i].Sign = sign;
                 k++;
 
                 for (; i + k < data.Length && data[i + k] != 0x3B; k++)
                 {
-                    v5 += String.Format("{0:X2}", data[i + k]);
+                    value += String.Format("{0:X2}", data[i + k]);
                 }
                 // Code and Value stay as uppercase hex strings of the raw bytes. An empty field
                 // gives an empty string.
-                cat[i].Value = v5;
+                cat[i].Value = value;
             }
             return cat;
         }
