@@ -1210,11 +1210,11 @@ namespace SeldeLor
             IntPtr[] templates = new IntPtr[length];
             btList = new BiometricTemplate[length];
             _getFingersBiometricsTemplates(templates, ref length);
-            // The count is copied into s because length is reused below as the size in/out
+            // The count is copied because length is reused below as the size in/out
             // parameter for every header and data call. Reading length as the loop bound would
             // change it mid-loop.
-            int s = (int)length;
-            for (int i = 0; i < s; i++)
+            int count = (int)length;
+            for (int i = 0; i < count; i++)
             {
                 // The header and data are each fetched in two steps: the first call sets length to
                 // the required size, and the second copies that many bytes into a buffer of that
@@ -1239,10 +1239,10 @@ namespace SeldeLor
             IntPtr[] templates = new IntPtr[length];
             btList = new BiometricTemplate[length];
             _getIrisBiometricsTemplates(templates, ref length);
-            int s = (int)length;
-            for (int i = 0; i < s; i++)
+            int count = (int)length;
+            for (int i = 0; i < count; i++)
             {
-                // Same two-step sizing as the finger templates. s holds the count because length
+                // Same two-step sizing as the finger templates. count is kept apart because length
                 // is overwritten on every call.
                 _getHeader(templates[i], null, ref length);
                 Byte[] header = new Byte[length];
@@ -1263,10 +1263,10 @@ namespace SeldeLor
             IntPtr[] templates = new IntPtr[length];
             btList = new BiometricTemplate[length];
             _getFacialTemplates(templates, ref length);
-            int s = (int)length;
-            for (int i = 0; i < s; i++)
+            int count = (int)length;
+            for (int i = 0; i < count; i++)
             {
-                // Same two-step sizing as the finger templates. s holds the count because length
+                // Same two-step sizing as the finger templates. count is kept apart because length
                 // is overwritten on every call.
                 _getHeader(templates[i], null, ref length);
                 Byte[] header = new Byte[length];
